@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Company_Vorlesung
+{
+    public partial class App : Application
+    {
+    }
+}
