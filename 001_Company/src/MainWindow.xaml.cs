@@ -46,13 +46,12 @@ namespace Company
         {
             setGUI();
 
-            // setGUI runs first and has already filled registryfilename from the registry in
-            // setLastdatabase, so this step works on that stored value. The result is checked
-            // again for emptiness and existence before it is shown.
-            registryfilename = Basis.getFilename(registryfilename);
+            // setGUI runs first and has already filled registryfilename with the full path from
+            // the registry in setLastdatabase. The path is checked again for emptiness and
+            // existence; the box shows only the file name, the tooltip the full path.
             if (!registryfilename.Equals("") && System.IO.File.Exists(registryfilename))
             {
-                tLastdatabasefile.Text = registryfilename;
+                tLastdatabasefile.Text = Basis.getFilename(registryfilename);
                 tLastdatabasefile.ToolTip = registryfilename;
 
             }
@@ -92,6 +91,7 @@ namespace Company
             // OpenDBFile is bound without a CanExecute handler, so Ctrl+O works before any
             // database is open.
             this.CommandBindings.Add(new CommandBinding(MyCommands.OpenDBFile, OpenDBFileExecuted));
+            this.CommandBindings.Add(new CommandBinding(MyCommands.Close, CloseExecuted));
 
             this.CommandBindings.Add(new CommandBinding(MyCommands.Employee1, Employee1Executed, CheckCanExecuted));
             this.CommandBindings.Add(new CommandBinding(MyCommands.Employee2, Employee2Executed, CheckCanExecuted));
@@ -253,6 +253,12 @@ namespace Company
         {
             WTreeDepartment4 t = new WTreeDepartment4(this);
             t.ShowDialog();
+        }
+
+
+        private void CloseExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            Close();
         }
 
 

@@ -92,6 +92,11 @@ namespace Company_Vorlesung
             }
             return sPathFilename;
         }
+        public static string getPath(string sPathFilename)
+        {
+            int index = sPathFilename.LastIndexOf('\\');
+            return sPathFilename.Substring(0, index + 1);
+        }
         public static string getProgPath()
         {
             String[] CommandLineArgs = System.Environment.GetCommandLineArgs();

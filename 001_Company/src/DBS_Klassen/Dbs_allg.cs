@@ -442,7 +442,7 @@ namespace Company.DBS_Klassen
         public static void insertModelEmployee(Company.Models.ModelEmployee empl)
         {
             Dbs db = Dbs.getInstance();
-            string sql = "INSERT INTO Employee(pindex, firstname, lastname, monthlysalary, street, zipcode, city, country, mobile,bem,  deptindex) " +
+            string sql = "INSERT INTO Employee(pindex, firstname, lastname, monthlysalary, street, zipcode, city, country, mobile, rem, deptindex) " +
                          "Values (" + empl.Pindex + ", " + empl.getFirstnameQuote() + ", " + empl.getLastnameQuote() + ", " +
                          empl.Monthlysalary.ToString("#0.00").Replace(',', '.') + ", " + empl.getStreetQuote() + ", " +
                          empl.getZipcodeQuote() + ", " + empl.getCityQuote() + ", " + empl.getCountryQuote() + ", " + empl.getMobileQuote() + ", " + empl.getRemQuote() + ", " +
@@ -466,7 +466,7 @@ namespace Company.DBS_Klassen
                          " city=" + empl.getCityQuote() + ", " +
                          " Country=" + empl.getCountryQuote() + ", " +
                          " mobile=" + empl.getMobileQuote() + ", " +
-                         " bem=" + empl.getRemQuote() +
+                         " rem=" + empl.getRemQuote() +
                          " WHERE pindex=" + empl.Pindex + ";";
             db.modifyDBS(sql);
         }

@@ -41,10 +41,6 @@ namespace Company.Views
             cbAnalyse.Items.Add("1): Anzeige der Mitarbeiter mit den Filtern");
             cbAnalyse.Items.Add("2): Anzeige der Mitarbeiter, Längen gruppiert nach den Abteilungen");
             cbAnalyse.Items.Add("3): Summe der Gehälter, Längen gruppiert nach den Abteilungen");
-            // Setting the index raises SelectionChanged, so a query runs as soon as the window
-            // loads.
-            cbAnalyse.SelectedIndex = 0;
-
             datagrid.IsReadOnly = true;
             datagrid.CanUserAddRows = false;
             datagrid.CanUserDeleteRows = false;
@@ -60,6 +56,9 @@ namespace Company.Views
             tLastname.Text = Basis.ReadRegString(Companyregistry.C_REG_ADR, "lastnamefilter");
             tMinSalary.Text = Basis.ReadRegString(Companyregistry.C_REG_ADR, "minsalary");
             tMaxSalary.Text = Basis.ReadRegString(Companyregistry.C_REG_ADR, "maxsalary");
+            // Setting the index raises SelectionChanged, so the chosen report runs as soon as the
+            // window loads, with the filters read above.
+            cbAnalyse.SelectedIndex = 0;
 
             setFontsize();
 
@@ -96,7 +95,7 @@ namespace Company.Views
         {
             if (cbAnalyse.SelectedIndex >= 0)
             {
-                Start_SQL();
+                startSQL();
             }
         }
 
@@ -408,6 +407,23 @@ namespace Company.Views
 
         private void bnJSon_Click(object sender, RoutedEventArgs e)
         {
+            // The JSON export, like the XML export, uses only the report result from the first tab.
+            if (dtResult == null)
+            {
+                Basis.Message("Bitte führen Sie eine gültige Abfrage aus", "Hinweis");
+                return;
+            }
+
+            SaveFileDialog dlg = new SaveFileDialog();
+            dlg.Title = "Export in eine JSON-Datei";
+            dlg.Filter = "JSON-Dateien (*.json)|*.json|Alle Dateien|*.*";
+            dlg.DefaultExt = ".json";
+            dlg.FilterIndex = 1;
+            dlg.InitialDirectory = Environment.CurrentDirectory;
+            if (dlg.ShowDialog() == true)
+            {
+                Dt2Export.Export2JSon(dlg.FileName, dtResult);
+            }
         }
 
         private void bnXML_Click(object sender, RoutedEventArgs e)

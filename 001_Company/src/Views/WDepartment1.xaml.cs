@@ -444,9 +444,9 @@ namespace Company.Views {
             Microsoft.Office.Interop.Excel.Application ExcelObj = new Microsoft.Office.Interop.Excel.Application();
             Workbook theWorkbook = ExcelObj.Workbooks.Add();
 
-            int anz = ModelEmployee.CaptionItemArray.Length;
+            int anz = ModelDept.CaptionItemArray.Length;
             for (int i = 0; i < anz; i++) {
-                ExcelObj.Cells[1, i + 1] = ModelEmployee.CaptionItemArray[i];
+                ExcelObj.Cells[1, i + 1] = ModelDept.CaptionItemArray[i];
                 ExcelObj.Cells[1, i + 1].Select();
                 ExcelObj.ActiveCell.Font.Size = 12.0;
                 ExcelObj.ActiveCell.Font.Bold = true;
@@ -483,9 +483,9 @@ namespace Company.Views {
             Microsoft.Office.Interop.Excel.Application ExcelObj = new Microsoft.Office.Interop.Excel.Application();
             Workbook theWorkbook = ExcelObj.Workbooks.Add();
 
-            int anz = ModelEmployee.CaptionItemArray.Length;
+            int anz = ModelDept.CaptionItemArray.Length;
             for (int i = 0; i < anz; i++) {
-                ExcelObj.Cells[1, i + 1] = ModelEmployee.CaptionItemArray[i];
+                ExcelObj.Cells[1, i + 1] = ModelDept.CaptionItemArray[i];
                 ExcelObj.Cells[1, i + 1].Select();
                 ExcelObj.ActiveCell.Font.Size = 12.0;
                 ExcelObj.ActiveCell.Font.Bold = true;

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Company
+{
+    public partial class App : Application
+    {
+    }
+}
