@@ -382,9 +382,7 @@ namespace Company
         private void setDeptFromDatabase()
         {
             ObservableCollection_Dept c = Dbs_QueriesExecute.getItemsFromDept();
-            // The list is kept in a field because the selection handler maps the grid's
-            // SelectedIndex back to a ModelDept through it. It stays null until a database has
-            // been opened.
+            // The list is kept in a field; it stays null until a database has been opened.
             dept_Items = c.Items;
 
             datagridDept.ItemsSource = dept_Items;
@@ -399,7 +397,8 @@ namespace Company
             // replaced. The employee grid then keeps its previous rows.
             if (datagridDept.SelectedIndex >= 0)
             {
-                Models.ModelDept modelDept = dept_Items[datagridDept.SelectedIndex];
+                // The selected row itself: after a sort the grid index differs from dept_Items.
+                Models.ModelDept modelDept = (Models.ModelDept)datagridDept.SelectedItem;
                 datagridEmpl.ItemsSource = Dbs_QueriesExecute.getItemsFromEmployees(false, modelDept.Pindex).Items;
                 // The column widths assume the employee rows produce at least three columns. They
                 // are set again after every new ItemsSource.

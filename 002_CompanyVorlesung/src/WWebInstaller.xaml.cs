@@ -252,6 +252,14 @@ namespace Company_Vorlesung
             {
                 if (!copyFiles(Basis.getProgPath() + "Modul1\\", companystartProgrammdirectory)) { abbruch = true; return; }
             }
+            if (modul2)
+            {
+                if (!copyFiles(Basis.getProgPath() + "Modul2\\", companystartProgrammdirectory)) { abbruch = true; return; }
+            }
+            if (modul3)
+            {
+                if (!copyFiles(Basis.getProgPath() + "Modul3\\", companystartProgrammdirectory)) { abbruch = true; return; }
+            }
             worker.ReportProgress(++indexProgressbar);
             Thread.Sleep(10);
             worker.ReportProgress(++indexProgressbar);

@@ -53,14 +53,19 @@ namespace Company.Tests
             return new ModelEmployee { Pindex = pindex, Firstname = first, Lastname = last, Monthlysalary = salary, Street = "Hauptstr. 1", Zipcode = "10115", City = "Berlin", Country = "D", Mobile = "0170", Deptindex = dept };
         }
 
-        [Fact]
-        public void Rows_written_by_the_insert_builders_are_read_back_by_the_queries_with_the_types_the_loaders_cast_to()
+        private void fill()
         {
             execute(Dbs_QueriesExecute.getinsertDept2AccessSQL(new ModelDept { Pindex = 1, City = "Köln", Country = "D" }));
             execute(Dbs_QueriesExecute.getinsertDept2AccessSQL(new ModelDept { Pindex = 2, City = "Aachen", Country = "D" }));
             execute(Dbs_QueriesExecute.getinsertEmployee2AccessSQL(employee(10, "Ingo", "Schulz", 2500.5M, 1)));
             execute(Dbs_QueriesExecute.getinsertEmployee2AccessSQL(employee(11, "Sean", "O'Brien", 1800M, 2)));
             execute(Dbs_QueriesExecute.getinsertEmployee2AccessSQL(employee(12, "Anna", "Meier", 3100M, 2)));
+        }
+
+        [Fact]
+        public void Rows_written_by_the_insert_builders_are_read_back_by_the_queries_with_the_types_the_loaders_cast_to()
+        {
+            fill();
 
             DataTable depts = select(Dbs_QueriesExecute.SQL_getDepartments());
             Assert.Equal(new object[] { 2, "Aachen", "D" }, depts.Rows[0].ItemArray);
@@ -82,6 +87,39 @@ namespace Company.Tests
 
             DataTable deptIndexes = select(Dbs_QueriesExecute.SQL_getEmployeesDeptIndex());
             Assert.Equal(new[] { 1, 2 }, deptIndexes.Rows.Cast<DataRow>().Select(r => (int)r.ItemArray[0]));
+        }
+
+        [Fact]
+        public void Employees_exported_to_XML_are_read_back_by_the_import_and_to_JSON_with_their_values()
+        {
+            fill();
+            DataTable employees = select(Dbs_QueriesExecute.SQL_getEmployees(false));
+            string xml = file + ".xml";
+            string json = file + ".json";
+            try
+            {
+                Dt2Export.Export2XML(xml, "Company", Dbs_QueriesExecute.TBL_Employee, employees);
+                Assert.Equal("Company", System.Xml.Linq.XDocument.Load(xml).Root.Name.LocalName);
+
+                DataTable back = Dt2Export.ImportXML(xml);
+                Assert.Equal("Employee", back.TableName);
+                Assert.Equal(3, back.Rows.Count);
+                Assert.Equal(11, back.Rows[1]["Pindex"]);
+                Assert.Equal("O'Brien", back.Rows[1]["Lastname"]);
+                Assert.Equal(1800M, back.Rows[1]["Monthlysalary"]);
+
+                Dt2Export.Export2JSon(json, employees);
+                DataTable fromJson = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(File.ReadAllText(json));
+                Assert.Equal(3, fromJson.Rows.Count);
+                Assert.Equal("O'Brien", fromJson.Rows[1]["LASTNAME"]);
+                Assert.Equal(1800M, Convert.ToDecimal(fromJson.Rows[1]["MONTHLYSALARY"]));
+                Assert.Equal(2500.5M, Convert.ToDecimal(fromJson.Rows[2]["MONTHLYSALARY"]));
+            }
+            finally
+            {
+                File.Delete(xml);
+                File.Delete(json);
+            }
         }
 
         [Fact]

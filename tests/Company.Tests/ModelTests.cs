@@ -36,6 +36,22 @@ namespace Company.Tests
         }
 
         [Fact]
+        public void Only_deleted_rows_that_are_stored_wait_for_the_save()
+        {
+            ViewModels.ObservableCollection_Dept depts = new ViewModels.ObservableCollection_Dept();
+            ModelDept stored = new ModelDept { Pindex = 1, City = "Bonn", Country = "D", newAttrib = false };
+            ModelDept added = new ModelDept { City = "Ulm", Country = "D" };
+            depts.Items.Add(stored);
+            depts.Items.Add(added);
+
+            depts.Delete(added);
+            Assert.Equal(0, depts.getDeleteItemsCount());
+            depts.Delete(stored);
+            Assert.Equal(1, depts.getDeleteItemsCount());
+            Assert.Empty(depts.Items);
+        }
+
+        [Fact]
         public void Quoted_texts_double_their_quotes_and_null_is_empty()
         {
             ModelEmployee empl = new ModelEmployee { Lastname = "O'Brien", City = null };

@@ -215,20 +215,20 @@ namespace Company.Views {
             DataGridColumn dgc = e.Column;
             // Header text is the column's identity here, so renaming a column header disables this
             // guard.
-            if (dgc.Header.Equals("PIndex")) { e.Cancel = true; return; }
+            if (dgc.Header.Equals("Pindex")) { e.Cancel = true; return; }
         }
 
         private void datagrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e) {
             DataGridColumn dgc = e.Column;
             e.Cancel = false;
-            // Cancelling the edit keeps the cell in edit mode, so an empty KurzBez or Bez cannot
+            // Cancelling the edit keeps the cell in edit mode, so an empty City or Country cannot
             // be committed.
-            if (dgc.Header.Equals("KurzBez")) {
+            if (dgc.Header.Equals("City")) {
                 var editingTextBox = e.EditingElement as TextBox;
                 String editingTextBoxText = editingTextBox.Text.Trim();
                 if (editingTextBoxText.Length == 0) e.Cancel = true;
             }
-            if (dgc.Header.Equals("Bez")) {
+            if (dgc.Header.Equals("Country")) {
                 var editingTextBox = e.EditingElement as TextBox;
                 String editingTextBoxText = editingTextBox.Text.Trim();
                 if (editingTextBoxText.Length == 0) e.Cancel = true;

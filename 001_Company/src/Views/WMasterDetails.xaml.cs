@@ -102,7 +102,8 @@ namespace Company.Views
         {
             if (datagridDept.SelectedIndex < 0) return;
 
-            ModelDept m_dept = dept_Items[datagridDept.SelectedIndex];
+            // The selected row itself: with a filter or a sort the grid index differs from dept_Items.
+            ModelDept m_dept = (ModelDept)datagridDept.SelectedItem;
 
             LDepartment.Content = m_dept.City + ", " + m_dept.Country;
             // The employees of the selected branch are loaded again on every selection change.

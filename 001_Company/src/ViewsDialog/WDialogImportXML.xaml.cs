@@ -121,11 +121,12 @@ namespace Company.ViewsDialog
                     return;
                 }
 
-                // The sequence must stay past the highest key, so that new records get free keys.
-                // DDL takes no parameters; the name is a constant and the number an int.
-                if (maxPindex > Dbs.getSequenzActualValue(sequence))
+                // The sequence is moved up to the highest key, so that new records get free keys;
+                // the name is a constant and the step an int.
+                int actual = Dbs.getSequenzActualValue(sequence);
+                if (maxPindex > actual)
                 {
-                    Dbs.getInstance().modifyDBS("ALTER SEQUENCE " + sequence + " RESTART WITH " + maxPindex);
+                    Dbs.getInstance().selectDBS("SELECT gen_id(" + sequence + ", " + (maxPindex - actual) + ") FROM RDB$DATABASE;");
                 }
 
                 Basis.Message("Import der Tabelle " + dt.TableName + "\r\n" +
