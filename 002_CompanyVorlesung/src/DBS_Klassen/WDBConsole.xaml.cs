@@ -365,9 +365,8 @@ namespace Company_Vorlesung.DBS_Klassen
             foreach (System.Data.DataRow dr in dtResult.Rows) {
                 zeilenZaehler++;
                 // The window title shows progress during the export and is put back from the saved
-                // title once the export finishes. counter is never incremented, so the shown count
-                // stays at its initial value.
-                this.Title = counter + "  /  " + dtResult.Rows.Count;
+                // title once the export finishes.
+                this.Title = ++counter + "  /  " + dtResult.Rows.Count;
 
                 var columns = dr.ItemArray;
                 for (int i = 0; i < columns.Length; i++)
