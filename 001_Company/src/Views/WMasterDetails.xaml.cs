@@ -144,8 +144,10 @@ namespace Company.Views
 
                 error = false;
 
-                // The loop ends after this pass because error stays false.
+                // The loop ends after this pass because error stays false. Reapplying the filter
+                // rebinds the grid, so the new row is shown.
                 dept_Items.Add(m_dept);
+                setFilter(1, filter);
             }
         }
 
@@ -258,6 +260,7 @@ namespace Company.Views
                         // The deletion stays pending in dept_class and counts in getModify until
                         // it is saved.
                         dept_class.Delete(dept);
+                        setFilter(1, filter);
                     }
                 }
 
