@@ -466,7 +466,8 @@ namespace Company.DBS_Klassen
                          " city=" + empl.getCityQuote() + ", " +
                          " Country=" + empl.getCountryQuote() + ", " +
                          " mobile=" + empl.getMobileQuote() + ", " +
-                         " rem=" + empl.getRemQuote() +
+                         " rem=" + empl.getRemQuote() + ", " +
+                         " deptindex=" + empl.Deptindex +
                          " WHERE pindex=" + empl.Pindex + ";";
             db.modifyDBS(sql);
         }

@@ -266,7 +266,7 @@ namespace Company.DBS_Klassen
             tTime1.Text = diff.ToString();
             tTime2.Text = diff.ToString();
 
-            // Reloads the table list after a possible schema change. setTables("") shows all
+            // Reads the tables again after a possible schema change. setTables("") shows all
             // tables even while text remains in the filter box.
             if (command.ToLower().IndexOf("create") >= 0 ||
                 command.ToLower().IndexOf("alter") >= 0 ||
@@ -277,6 +277,7 @@ namespace Company.DBS_Klassen
                 // Emptied here because setTables suppresses the column reload for the newly
                 // selected first table.
                 listBox2.Items.Clear(); // entfernen zusätzlicher Tabellen in listBox2
+                dtDataBase = dbs.getTables();
                 setTables("");
             }
 

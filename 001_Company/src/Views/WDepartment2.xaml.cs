@@ -61,7 +61,6 @@ namespace Company.Views {
             /// </summary>
             public override ValidationResult Validate(Object value, System.Globalization.CultureInfo cultureInfo) {
                 ModelDept abtitem = (value as BindingGroup).Items[0] as ModelDept;
-                int pos = grid.Items.IndexOf(abtitem);
                 // The compared value is trimmed and upper-cased, but stored cities are only
                 // upper-cased, so "Bonn " and "BONN" do not count as equal here.
                 String kurzbez = abtitem.City.Trim().ToUpper();
@@ -72,10 +71,8 @@ namespace Company.Views {
                     return new ValidationResult(false, "Bitte geben Sie eine Kurzbezeichung ein. Eine leerer Kurzbezeichung ist verboten."); 
                 }
                 for (int i = 0; i < abtitems.Count; i++) {
-                    // The row being edited is skipped by its grid position. This assumes grid
-                    // order matches dept_Items, which holds only while no filter hides rows; with
-                    // a filter active, pos indexes the filtered view.
-                    if (i != pos && abtitems[i].City.ToUpper().Equals(kurzbez)) {
+                    // The row being edited is skipped itself, whatever the grid's sort or filter.
+                    if (abtitems[i] != abtitem && abtitems[i].City.ToUpper().Equals(kurzbez)) {
                         MessageBox.Show("Die Kurzbezeichung ist schon vorhanden.", "Eintrag Bearbeitung", MessageBoxButton.OK, MessageBoxImage.Error);
                         error.setError(true);
                         return new ValidationResult(false, "Die Kurzbezeichung ist schon vorhanden.");
@@ -159,9 +156,8 @@ namespace Company.Views {
                     count++;
                 }
             }
-            // Rebinds to a deferred query. It rereads isChecked whenever the grid enumerates it,
-            // so the flags set above decide what is shown.
-            datagrid.ItemsSource = dept_Items.Where(dept => dept.isChecked == true);
+            // Rebinds to a list of the rows whose isChecked flag was set above; a list keeps the grid editable.
+            datagrid.ItemsSource = dept_Items.Where(dept => dept.isChecked == true).ToList();
             navibar.setCount(count, dept_class.Items.Count);
         }
 

@@ -24,6 +24,7 @@ namespace Company.Views {
             InitializeComponent();
             Owner = owner;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag);
             empl_class = Dbs_QueriesExecute.getItemsFromEmployees(false);
             empl_Items = empl_class.Items;
             datagrid.ItemsSource = empl_class.Items;

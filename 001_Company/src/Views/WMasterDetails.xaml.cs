@@ -186,6 +186,7 @@ namespace Company.Views
                 if (error) continue;
 
                 m_empl_orig.init(m_empl, true);
+                empl_class.save2Database();
 
                 datagridEmpl.Items.Refresh();
                 datagridEmpl.Focus();

@@ -23,15 +23,16 @@ namespace Company_Vorlesung.DBS_Klassen
         }
 
         /// <summary>
-        /// Database Connection establish; a missing file is created empty, the updates build its tables
+        /// Database Connection establish; a missing file is created at the current version
         /// </summary>
         /// <param name="sDatabaseFile"></param>
         public void setDbs(string sDatabaseFile)
         {
             string s = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + sDatabaseFile;
+            bool bNew = !File.Exists(sDatabaseFile);
             try
             {
-                if (!File.Exists(sDatabaseFile))
+                if (bNew)
                 {
                     dynamic catalog = Activator.CreateInstance(Type.GetTypeFromProgID("ADOX.Catalog"));
                     catalog.Create(s);
@@ -40,10 +41,30 @@ namespace Company_Vorlesung.DBS_Klassen
                 if (_cnn != null) _cnn.Close();
                 _cnn = new OleDbConnection(s);
                 _cnn.Open();
+                if (bNew) createTables();
             }
             catch (Exception E)
             {
                 Basis.ErrorMsg("Fehler beim Öffnen der Datenbank\r\n" + sDatabaseFile + "\r\n" + E.Message, "Fehler");
+            }
+        }
+
+        /// <summary>
+        /// runs all update statements on the new file and stores the last version in DBVERSION
+        /// </summary>
+        private void createTables()
+        {
+            for (int i = 1; i <= UpdateSQL.AnzSQL; i++)
+            {
+                foreach (String text in UpdateSQL.getSQL(i).Split(';'))
+                {
+                    if (text.Trim().Length > 0) changeDBS(text);
+                }
+            }
+            using (OleDbCommand cmd = new OleDbCommand("UPDATE DBVERSION SET dbVersion = ?", _cnn))
+            {
+                cmd.Parameters.AddWithValue("dbVersion", UpdateSQL.AnzSQL);
+                cmd.ExecuteNonQuery();
             }
         }
 

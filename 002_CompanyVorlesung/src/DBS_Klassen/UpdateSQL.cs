@@ -3,7 +3,7 @@ using System;
 namespace Company_Vorlesung.DBS_Klassen
 {
     /// <summary>
-    /// The schema of company.mdb as numbered updates: version 1 is the new, empty file
+    /// The schema of company.mdb as numbered updates: version 1 is the empty file
     /// </summary>
     public class UpdateSQL
     {

@@ -208,12 +208,13 @@ namespace Company_Vorlesung.DBS_Klassen
             tTime1.Text = ts.ToString();
             tTime2.Text = ts.ToString();
 
-            // If the text contains any schema or data change, the table list is reloaded from the
-            // tables held at startup and the field list is cleared.
+            // If the text contains any schema or data change, the tables are read again and the
+            // field list is cleared.
             if (s1.ToLower().IndexOf("create") >= 0 || s1.ToLower().IndexOf("alter") >= 0
                 || s1.ToLower().IndexOf("drop") >= 0 || s1.ToLower().IndexOf("update") >= 0 ||
                 s1.ToLower().IndexOf("delete") >= 0) {
                 listBox2.Items.Clear();
+                dtDataBase = dbs.getTables();
                 setTables("");
             }
 
