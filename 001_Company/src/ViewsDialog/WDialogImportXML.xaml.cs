@@ -121,12 +121,11 @@ namespace Company.ViewsDialog
                     return;
                 }
 
-                // The sequence is moved up to the highest key, so that new records get free keys;
-                // the name is a constant and the step an int.
+                // The sequence is moved up to the highest key, so that new records get free keys.
                 int actual = Dbs.getSequenzActualValue(sequence);
-                if (maxPindex > actual)
+                while (actual < maxPindex)
                 {
-                    Dbs.getInstance().selectDBS("SELECT gen_id(" + sequence + ", " + (maxPindex - actual) + ") FROM RDB$DATABASE;");
+                    actual = Dbs.getSequenz(sequence);
                 }
 
                 Basis.Message("Import der Tabelle " + dt.TableName + "\r\n" +
