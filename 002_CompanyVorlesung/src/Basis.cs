@@ -168,7 +168,7 @@ namespace Company_Vorlesung
             {
                 String sKeyValue;
                 // Opening the registry key
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
                 // Open failed, return ""
                 if (rk == null)
                 {
@@ -195,7 +195,7 @@ namespace Company_Vorlesung
             {
                 long sKeyValue;
                 // Opening the registry key
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
                 // Open failed, return 0
                 if (rk == null)
                 {
@@ -223,7 +223,7 @@ namespace Company_Vorlesung
             {
                 int sKeyValue;
                 // Opening the registry key
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
                 // Open failed, return 0
                 if (rk == null)
                 {
@@ -252,7 +252,7 @@ namespace Company_Vorlesung
             try
             {
                 // Opening the registry key
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
                 // Open failed, return 0
                 if (rk == null)
                 {
@@ -281,7 +281,7 @@ namespace Company_Vorlesung
             try
             {
                 // Opening the registry key
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
                 // Open failed, return 0
                 if (rk == null)
                 {
@@ -309,7 +309,7 @@ namespace Company_Vorlesung
             {
                 bool sKeyValue;
                 // Opening the registry key
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.OpenSubKey(root);
                 // Open failed, return false
                 if (rk == null)
                 {
@@ -336,7 +336,7 @@ namespace Company_Vorlesung
         {
             try
             {
-                RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
                 // Save failed, return false
                 if (rk == null) return false;
                 rk.SetValue(KeyName, Value, RegistryValueKind.String);
@@ -352,10 +352,10 @@ namespace Company_Vorlesung
         {
             try
             {
-                RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
                 // Save failed, return false
                 if (rk == null) return false;
-                rk.SetValue(KeyName, Value, RegistryValueKind.DWord);
+                rk.SetValue(KeyName, Value.ToString(), RegistryValueKind.String);
                 return true;
             }
             catch (Exception e)
@@ -368,7 +368,7 @@ namespace Company_Vorlesung
         {
             try
             {
-                RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
                 // Save failed, return false
                 if (rk == null) return false;
                 rk.SetValue(KeyName, Value, RegistryValueKind.DWord);
@@ -384,7 +384,7 @@ namespace Company_Vorlesung
         {
             try
             {
-                RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
                 // Save failed, return false
                 if (rk == null) return false;
                 rk.SetValue(KeyName, Value.ToString(), RegistryValueKind.String);
@@ -400,7 +400,7 @@ namespace Company_Vorlesung
         {
             try
             {
-                RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
+                using RegistryKey rk = Registry.CurrentUser.CreateSubKey(root);
                 // Save failed, return false
                 if (rk == null)
                 {

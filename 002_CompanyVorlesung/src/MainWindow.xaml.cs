@@ -112,6 +112,10 @@ namespace Company_Vorlesung
                             using (WebClient wc = new WebClient())
                             {
                                 byte[] data = wc.DownloadData(adresse);
+                                // heute geprüft: die nächste Prüfung erst an einem anderen Tag
+                                Basis.WriteRegInt(InstallRegistry.C_REG_ADR, "Day", dayHeute);
+                                Basis.WriteRegInt(InstallRegistry.C_REG_ADR, "Month", monthHeute);
+                                Basis.WriteRegInt(InstallRegistry.C_REG_ADR, "Year", yearHeute);
 
                                 StringBuilder builder = new StringBuilder();
                                 foreach (byte b in data)
@@ -298,6 +302,7 @@ namespace Company_Vorlesung
 
         private void bnBackgroundWorker_Click(object sender, RoutedEventArgs e)
         {
+            if (this.worker != null && this.worker.IsBusy) return;
 
             this.progressbar.Visibility = System.Windows.Visibility.Visible;
             this.progressbar.Maximum = 12;

@@ -62,8 +62,7 @@ namespace Company_Vorlesung
             CommandManager.InvalidateRequerySuggested();
             dispatcherTimer.Stop();
 
-            // The label shows the first pending update number, dbversion + 1, and this value is
-            // not advanced afterwards.
+            // The label shows the pending update number, first dbversion + 1; each report advances it.
             version++;
 
             progressbar2.Visibility = Visibility.Visible;
@@ -118,7 +117,7 @@ namespace Company_Vorlesung
             }
             else
             {
-                labelProgressbar.Content = "Installieren des " + version + ".Updates";
+                labelProgressbar.Content = "Installieren des " + (++version) + ".Updates";
             }
         }
 

@@ -25,9 +25,8 @@ namespace Company_Vorlesung
         {
             if (File.Exists(filename))
             {
-                // The file layout is three version bytes and one module bit mask byte; this reads
-                // only the first three.
-                byte zahl1, zahl2, zahl3;
+                // The file layout is three version bytes and one module bit mask byte.
+                byte zahl1, zahl2, zahl3, webmodul;
 
                 FileStream fin = new FileStream(filename, System.IO.FileMode.OpenOrCreate);
                 BinaryReader din = new BinaryReader(fin);
@@ -35,6 +34,7 @@ namespace Company_Vorlesung
                 zahl1 = din.ReadByte();
                 zahl2 = din.ReadByte();
                 zahl3 = din.ReadByte();
+                webmodul = din.ReadByte();
 
                 din.Close();
                 fin.Close();
@@ -44,6 +44,9 @@ namespace Company_Vorlesung
                 this.tZahl1.Text = zahl1.ToString();
                 this.tZahl2.Text = zahl2.ToString();
                 this.tZahl3.Text = zahl3.ToString();
+                this.chkModul1.IsChecked = (webmodul & WEB_BINARY_MODUL1) > 0;
+                this.chkModul2.IsChecked = (webmodul & WEB_BINARY_MODUL2) > 0;
+                this.chkModul3.IsChecked = (webmodul & WEB_BINARY_MODUL3) > 0;
             }
             else
             {

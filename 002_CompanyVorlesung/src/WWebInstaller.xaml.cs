@@ -62,7 +62,7 @@ namespace Company_Vorlesung
                 modul1 = false;
                 modul2 = false;
                 modul3 = false;
-                string url = "http://www.updates.example/version-mw-2018.bin";
+                string url = "https://www.updates.example/version-mw-2018.bin";
                 byte v0 = (byte)Basis.ReadRegInt(InstallRegistry.C_REG_ADR, "Version1");
                 byte v1 = (byte)Basis.ReadRegInt(InstallRegistry.C_REG_ADR, "Version2");
                 byte v2 = (byte)Basis.ReadRegInt(InstallRegistry.C_REG_ADR, "Version3");
@@ -104,7 +104,7 @@ namespace Company_Vorlesung
                         }
                     }
                 }
-                catch (Exception)
+                catch (WebException)
                 {
                     bnOk.IsEnabled = false;
                     Basis.Message("Es ist momentan kein Internet verfügbar!","Hinweis");
@@ -125,7 +125,7 @@ namespace Company_Vorlesung
                 e.Handled = true;
                 if (bnOk.IsEnabled) bnOk_Click(sender, e);
             }
-            if (Keyboard.IsKeyDown(Key.Cancel))
+            if (Keyboard.IsKeyDown(Key.Escape))
             {
                 e.Handled = true;
                 bnEsc_Click(sender, e);
@@ -134,6 +134,7 @@ namespace Company_Vorlesung
 
         private void bnOk_Click(object sender, RoutedEventArgs e)
         {
+            if (worker != null && worker.IsBusy) return;
             if (!Directory.Exists(_sourcepath))
             {
                 Basis.ErrorMsg("Das Quell-Verzeichnis existiert nicht\r\n" + _sourcepath, "Fehler");
@@ -181,6 +182,8 @@ namespace Company_Vorlesung
             worker.WorkerReportsProgress = true;
             worker.DoWork += new DoWorkEventHandler(updateAction);
             worker.ProgressChanged += new ProgressChangedEventHandler(worker_ProgressChanged);
+            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+            canClose = false;
             worker.RunWorkerAsync();
         }
 
@@ -218,6 +221,9 @@ namespace Company_Vorlesung
                 progressbar.Value = 0;
                 if (abbruch)
                 {
+                    // reported once: a later report or the completion finds abbruch reset
+                    abbruch = false;
+                    canClose = true;
                     Basis.ErrorMsg("Das Update wurde NICHT erfolgreich installiert","Fehler");
                 }
                 else
@@ -242,6 +248,12 @@ namespace Company_Vorlesung
                     Close();
                 }
             }
+        }
+
+        // a failed run ends here too, after its last progress report
+        void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (abbruch) worker_ProgressChanged(sender, new ProgressChangedEventArgs(indexProgressbar, null));
         }
 
         private void updateAction(object sender, DoWorkEventArgs e)
@@ -272,7 +284,7 @@ namespace Company_Vorlesung
         {
             worker.ReportProgress(++indexProgressbar);
             Thread.Sleep(10);
-            string url = "http://www.updates.example/2018-Company-Update.7z";
+            string url = "https://www.updates.example/2018-Company-Update.7z";
             try
             {
                 using (WebClient client = new WebClient())
@@ -313,7 +325,9 @@ namespace Company_Vorlesung
                 p.StartInfo.Arguments = "x \"" + Basis.getProgPath() + "2018-Company-Update.7z\"" + " -y \"-o" + Basis.getProgPath().TrimEnd('\\') + "\"";
                 p.Start();
                 p.WaitForExit();
+                int exitCode = p.ExitCode;
                 p.Close();
+                if (exitCode != 0) throw new Exception("7z.exe Exitcode " + exitCode);
                 worker.ReportProgress(++indexProgressbar);
                 Thread.Sleep(10);
             }

@@ -102,9 +102,8 @@ namespace Company_Vorlesung
             {
                 dout.Write(CXlsDouble[i]);
             }
-            // A decimal is written as 16 bytes by BinaryWriter, not the 8 bytes of a double, so
-            // this record holds more bytes than its length word of 14 declares.
-            dout.Write(dValue);
+            // The record holds the 8 bytes of a double, as its length word of 14 declares.
+            dout.Write((double)dValue);
         }
 
         public void Write(int Col, int Row, double dValue)

@@ -8,7 +8,7 @@ namespace Company.Tests
     public class VorlesungExportTests
     {
         [Fact]
-        public void Export2EXCEL_writes_begin_label_integer_and_end_records()
+        public void Export2EXCEL_writes_begin_label_integer_number_and_end_records()
         {
             string file = Path.GetTempFileName();
             try
@@ -17,6 +17,7 @@ namespace Company.Tests
                 export.openFile();
                 export.Write(0, 0, "abc");
                 export.Write(1, 2, 5);
+                export.Write(3, 4, 2500.5M);
                 export.closeFile();
 
                 using (BinaryReader r = new BinaryReader(File.OpenRead(file)))
@@ -28,6 +29,9 @@ namespace Company.Tests
                     // integer: type, length 10, row 2, column 1, format, then the RK value 5 << 2 | 2
                     Assert.Equal(new ushort[] { 0x27E, 10, 2, 1, 0 }, words(r, 5));
                     Assert.Equal(22, r.ReadInt32());
+                    // number: type, length 14 = row, column, format and the 8 bytes of a double
+                    Assert.Equal(new ushort[] { 0x203, 14, 4, 3, 0 }, words(r, 5));
+                    Assert.Equal(2500.5, r.ReadDouble());
                     Assert.Equal(new ushort[] { 0x0A, 0 }, words(r, 2));
                     Assert.Equal(r.BaseStream.Length, r.BaseStream.Position);
                 }

@@ -186,14 +186,16 @@ namespace Company_Vorlesung.DBS_Klassen
 
             foreach (String value in arr) {
                 if (!value.Trim().Equals("")) {
-                    dtResult = dbs.selectDBS(value);
-                    if (dtResult != null) {
-                        // Only result sets from statements without these keywords are shown in the
-                        // grid. Because it is a substring test, a column named "updated_at" also
-                        // suppresses display. With several queries, the last one shown wins.
-                        if (value.ToLower().IndexOf("create") == -1 && value.ToLower().IndexOf("alter") == -1
-                            && value.ToLower().IndexOf("drop") == -1 && value.ToLower().IndexOf("update") == -1
-                            && value.ToLower().IndexOf("delete") == -1) {
+                    System.Data.DataTable dt = dbs.selectDBS(value);
+                    if (dt != null) {
+                        // Only result sets from statements that do not begin with these keywords
+                        // are shown in the grid, and only those are exported. With several
+                        // queries, the last one shown wins.
+                        String statement = value.Trim().ToLower();
+                        if (!statement.StartsWith("create") && !statement.StartsWith("alter")
+                            && !statement.StartsWith("drop") && !statement.StartsWith("update")
+                            && !statement.StartsWith("delete")) {
+                            dtResult = dt;
                             tCount1.Text = dtResult.Rows.Count + " ";
                             tCount2.Text = dtResult.Rows.Count + " ";
                             datagrid.ItemsSource = dtResult.DefaultView;
@@ -292,6 +294,7 @@ namespace Company_Vorlesung.DBS_Klassen
 
 
         private void bnExportClipboard_Click(object sender, RoutedEventArgs e) {
+            if (dtResult == null) return;
             StringBuilder sb = new StringBuilder();
 
             // in Clipoboard schreiben
@@ -331,6 +334,7 @@ namespace Company_Vorlesung.DBS_Klassen
         }
 
         private void bnExportComExcel_Click(object sender, RoutedEventArgs e) {
+            if (dtResult == null) return;
             // load excel, and create a new workbook
             Excel.Application excelApp = new Excel.Application();
             Excel.Workbook workbook = excelApp.Workbooks.Add(Type.Missing);
@@ -406,6 +410,7 @@ namespace Company_Vorlesung.DBS_Klassen
         }
 
         private void bnExportExcel_Click(object sender, RoutedEventArgs e) {
+            if (dtResult == null) return;
             // Export nach Excelmittels OpenDocument
             SaveFileDialog dlg = new SaveFileDialog();
 
