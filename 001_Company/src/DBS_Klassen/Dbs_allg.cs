@@ -42,6 +42,7 @@ namespace Company.DBS_Klassen
             string sql = "select gen_id( " + seqname + ",0)  FROM RDB$DATABASE;";
             using (DataTable dt = dbs.selectDBS(sql))
             {
+                if (dt == null) return 0;
                 foreach (DataRow dr in dt.Rows)
                 {
                     object[] items = dr.ItemArray;
@@ -63,6 +64,7 @@ namespace Company.DBS_Klassen
             string sql = "SELECT NEXT VALUE FOR " + seqname + " FROM RDB$DATABASE;";
             using (DataTable dt = dbs.selectDBS(sql))
             {
+                if (dt == null) return 0;
                 foreach (DataRow dr in dt.Rows)
                 {
                     object[] items = dr.ItemArray;
@@ -248,6 +250,7 @@ namespace Company.DBS_Klassen
             string sql = SQL_getDepartments();
             Dbs dbs = Dbs.getInstance();
             DataTable dt = dbs.selectDBS(sql);
+            if (dt == null) return odept;
             Company.Models.ModelDept mdept = null;
             foreach (System.Data.DataRow dr in dt.Rows)
             {
@@ -301,6 +304,7 @@ namespace Company.DBS_Klassen
             string sql = SQL_getEmployees(sortDept, deptindex);
             Dbs dbs = Dbs.getInstance();
             DataTable dt = dbs.selectDBS(sql);
+            if (dt == null) return oempl;
             Company.Models.ModelEmployee mempl = null;
             foreach (System.Data.DataRow dr in dt.Rows)
             {
@@ -341,6 +345,8 @@ namespace Company.DBS_Klassen
             string sql = SQL_getAbteilungenFromMitarbeiter();
             Dbs dbs = Dbs.getInstance();
             DataTable dt = dbs.selectDBS(sql);
+            // unknown after an error: counted as in use, so the branch is not deleted
+            if (dt == null) return true;
             bool bret = false;
             foreach (System.Data.DataRow dr in dt.Rows)
             {
@@ -389,6 +395,7 @@ namespace Company.DBS_Klassen
             string sql = SQL_getEmployeesDeptIndex();
             Dbs dbs = Dbs.getInstance();
             DataTable dt = dbs.selectDBS(sql);
+            if (dt == null) return limage;
             foreach (System.Data.DataRow dr in dt.Rows)
             {
                 limage.Add((int)dr.ItemArray[0]);

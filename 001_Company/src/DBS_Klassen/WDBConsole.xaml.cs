@@ -239,20 +239,21 @@ namespace Company.DBS_Klassen
             {
                 if (!stmt.Trim().Equals(""))
                 {
-                    // Each statement is sent on its own. When several return rows, the grid and
-                    // counters end up showing the last one.
-                    dtResult = dbs.selectDBS(stmt);
-                    if (dtResult != null)
+                    // Each statement is sent on its own. When several return rows, the grid,
+                    // counters and exports end up with the last one shown.
+                    DataTable dt = dbs.selectDBS(stmt);
+                    if (dt != null)
                     {
-                        // The keyword test is a plain substring search. Any statement that
-                        // contains these words anywhere, even inside a name like "created_at",
-                        // leaves the grid and counters unchanged.
-                        if (stmt.ToLower().IndexOf("create") == -1 &&
-                            stmt.ToLower().IndexOf("alter") == -1 &&
-                            stmt.ToLower().IndexOf("drop") == -1 &&
-                            stmt.ToLower().IndexOf("update") == -1 &&
-                            stmt.ToLower().IndexOf("delete") == -1)
+                        // A statement that begins with one of these words leaves the grid and
+                        // counters unchanged.
+                        string statement = stmt.Trim().ToLower();
+                        if (!statement.StartsWith("create") &&
+                            !statement.StartsWith("alter") &&
+                            !statement.StartsWith("drop") &&
+                            !statement.StartsWith("update") &&
+                            !statement.StartsWith("delete"))
                         {
+                            dtResult = dt;
                             tCount1.Text = dtResult.Rows.Count.ToString() + " ";
                             tCount2.Text = dtResult.Rows.Count.ToString() + " ";
                             datagrid.ItemsSource = dtResult.DefaultView;
@@ -366,6 +367,7 @@ namespace Company.DBS_Klassen
 
         private void bnExportClipboard_Click(object sender, RoutedEventArgs e)
         {
+            if (dtResult == null) return;
             StringBuilder sBuilder = new StringBuilder();
             DataRowCollection dtR = dtResult.Rows;
             DataColumnCollection dtC = dtResult.Columns;
@@ -404,6 +406,7 @@ namespace Company.DBS_Klassen
 
         private void bnExportComExcel_Click(object sender, RoutedEventArgs e)
         {
+            if (dtResult == null) return;
             // The Excel application is created late-bound from its COM class id, which starts a
             // new instance. Nothing here closes it; it is only made visible at the end.
             Microsoft.Office.Interop.Excel.Application excel  = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
@@ -478,6 +481,7 @@ namespace Company.DBS_Klassen
 
         private void bnExportExcel_Click(object sender, RoutedEventArgs e)
         {
+            if (dtResult == null) return;
             SaveFileDialog saveFileDialog = new SaveFileDialog();
 
             // Set filter for file extension and default file extension 
@@ -546,9 +550,9 @@ namespace Company.DBS_Klassen
 
                 System.Diagnostics.Process process = new System.Diagnostics.Process();
                 // Starting the program by bare name only works if excel.exe can be found through
-                // the system's lookup.
+                // the system's lookup. The quotes keep a path with spaces as one argument.
                 process.StartInfo.FileName = "excel.exe";
-                process.StartInfo.Arguments = fileName;
+                process.StartInfo.Arguments = "\"" + fileName + "\"";
                 process.Start();
             }
         }

@@ -352,7 +352,8 @@ namespace Company.Views {
             saveFileDialog.FilterIndex = 1;
             saveFileDialog.DefaultExt = ".xls";
             saveFileDialog.InitialDirectory = Environment.CurrentDirectory;
-            bool? ret = saveFileDialog.ShowDialog();
+            // shown on the window's thread: this runs on the BackgroundWorker thread
+            bool? ret = Dispatcher.Invoke(() => saveFileDialog.ShowDialog());
             if (ret == true) {
                 string name = saveFileDialog.FileName.ToString();
                 Export2EXCEL export = new Export2EXCEL(name);

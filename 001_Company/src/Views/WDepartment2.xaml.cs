@@ -56,8 +56,8 @@ namespace Company.Views {
             }
 
             /// <summary>
-            /// Rejects an empty City or one already used by another row, ignoring case. A failure
-            /// disables OK until a later row passes.
+            /// Rejects an empty City or a City and Country already used by another row, ignoring case.
+            /// A failure disables OK until a later row passes.
             /// </summary>
             public override ValidationResult Validate(Object value, System.Globalization.CultureInfo cultureInfo) {
                 ModelDept abtitem = (value as BindingGroup).Items[0] as ModelDept;
@@ -72,7 +72,7 @@ namespace Company.Views {
                 }
                 for (int i = 0; i < abtitems.Count; i++) {
                     // The row being edited is skipped itself, whatever the grid's sort or filter.
-                    if (abtitems[i] != abtitem && abtitems[i].City.ToUpper().Equals(kurzbez)) {
+                    if (abtitems[i] != abtitem && abtitems[i].City.ToUpper().Equals(kurzbez) && abtitems[i].Country.ToUpper().Equals(abtitem.Country.Trim().ToUpper())) {
                         MessageBox.Show("Die Kurzbezeichung ist schon vorhanden.", "Eintrag Bearbeitung", MessageBoxButton.OK, MessageBoxImage.Error);
                         error.setError(true);
                         return new ValidationResult(false, "Die Kurzbezeichung ist schon vorhanden.");
@@ -175,11 +175,13 @@ namespace Company.Views {
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
-            // Yes saves, No discards, and Cancel keeps the window open. The window position is
-            // saved only when the window actually closes.
+            // Yes saves, No discards, and Cancel keeps the window open; so does Yes while a row
+            // fails validation (OK disabled), as its values are already in the model. The window
+            // position is saved only when the window actually closes.
             e.Cancel = false;
             if (getModify()) {
                 MessageBoxResult dr = Basis.readYesNoCancel("Sollen die Änderungen gespeichert werden?", "Dialog beenden");
+                if (dr == MessageBoxResult.Yes && !bnOk.IsEnabled) dr = MessageBoxResult.Cancel;
                 if (dr == MessageBoxResult.Yes) {
                     dept_class.save2Database();
                 }

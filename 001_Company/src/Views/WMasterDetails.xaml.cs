@@ -272,7 +272,9 @@ namespace Company.Views
         // neu laden
         public void setCancel(int nr)
         {
-            ((System.Data.DataRowView)datagridDept.SelectedItem).Row.CancelEdit();
+            // the rows are ModelDept objects, edited only through the dialogs: a grid edit of a
+            // DataRowView is all there is to cancel
+            (datagridDept.SelectedItem as System.Data.DataRowView)?.Row.CancelEdit();
 
 
 

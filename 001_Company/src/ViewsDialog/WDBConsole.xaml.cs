@@ -47,7 +47,7 @@ namespace Company.ViewsDialog
          */
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // The table list is read once here; later filtering works only on this cached copy.
+            // The table list is read here and again after a schema change; filtering works on this copy.
             this.dtDataBase = this.dbs.getTables();
             this.setTables("");
             this.datagrid.IsReadOnly = true;
@@ -258,16 +258,17 @@ namespace Company.ViewsDialog
                 {
                     if (!stmt.Trim().Equals(""))
                     {
-                        // dtResult is replaced for every statement, so after the loop it holds the
-                        // last non-null result, and both export buttons work on that.
-                        dtResult = this.dbs.selectDBS(stmt);
-                        if (dtResult != null)
+                        // dtResult is replaced only by a result shown in the grid, so after the loop
+                        // both export buttons work on the last one shown.
+                        System.Data.DataTable result = this.dbs.selectDBS(stmt);
+                        if (result != null)
                         {
-                            // A statement is only shown in the grid when its lowercased text
-                            // contains none of these words anywhere; "select created from t" also
-                            // counts as a change and is not displayed.
-                            if (stmt.ToLower().IndexOf("create") == -1 && stmt.ToLower().IndexOf("alter") == -1 && stmt.ToLower().IndexOf("drop") == -1 && stmt.ToLower().IndexOf("update") == -1 && stmt.ToLower().IndexOf("delete") == -1)
+                            // A statement is only shown in the grid when its lowercased text does
+                            // not begin with one of these words.
+                            String lower = stmt.Trim().ToLower();
+                            if (!lower.StartsWith("create") && !lower.StartsWith("alter") && !lower.StartsWith("drop") && !lower.StartsWith("update") && !lower.StartsWith("delete"))
                             {
+                                dtResult = result;
                                 this.tCount1.Text = dtResult.Rows.Count.ToString() + " ";
                                 this.tCount2.Text = dtResult.Rows.Count.ToString() + " ";
                                 this.datagrid.ItemsSource = dtResult.DefaultView;
@@ -287,6 +288,7 @@ namespace Company.ViewsDialog
                 if (statement.ToLower().IndexOf("create") >= 0 || statement.ToLower().IndexOf("alter") >= 0 || statement.ToLower().IndexOf("drop") >= 0 || statement.ToLower().IndexOf("update") >= 0 || statement.ToLower().IndexOf("delete") >= 0)
                 {
                     this.listBox2.Items.Clear();
+                    this.dtDataBase = this.dbs.getTables();
                     this.setTables("");
                 }
 
