@@ -233,16 +233,16 @@ namespace Company_Vorlesung
 
         private void bnWebInstaller_Click(object sender, RoutedEventArgs e)
         {
-            WWebInstaller persDaten = new WWebInstaller();
-            persDaten.ShowDialog();
+            WWebInstaller installer = new WWebInstaller();
+            installer.ShowDialog();
         }
 
-        private void bnWebConsole_Click(object sender, RoutedEventArgs e)
+        private void bnDBConsole_Click(object sender, RoutedEventArgs e)
         {
             Company_Vorlesung.DBS_Klassen.Dbs xconn = Company_Vorlesung.DBS_Klassen.Dbs.getDbsInstance();
             xconn.setDbs(Basis.getProgPath() + databaseFile);
-            Company_Vorlesung.DBS_Klassen.WDBConsole xx = new Company_Vorlesung.DBS_Klassen.WDBConsole(this);
-            xx.ShowDialog();
+            Company_Vorlesung.DBS_Klassen.WDBConsole console = new Company_Vorlesung.DBS_Klassen.WDBConsole(this);
+            console.ShowDialog();
         }
 
         private void bnColorDialog_Click(object sender, RoutedEventArgs e)
