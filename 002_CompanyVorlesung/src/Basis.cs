@@ -37,8 +37,6 @@ namespace Company_Vorlesung
             int width = Basis.ReadRegInt(regadr, title + "_Width1");
             int height = Basis.ReadRegInt(regadr, title + "_Height1");
 
-            int widthScreen = (int)System.Windows.SystemParameters.PrimaryScreenWidth;
-            int heightScreen = (int)System.Windows.SystemParameters.PrimaryScreenHeight;
             int lin = (int)System.Windows.SystemParameters.VirtualScreenLeft;
             int widthV = (int)System.Windows.SystemParameters.VirtualScreenWidth;
             int heightV = (int)System.Windows.SystemParameters.VirtualScreenHeight;
@@ -61,10 +59,6 @@ namespace Company_Vorlesung
             int width = Basis.ReadRegInt(regadr, title + "_Width1");
             int height = Basis.ReadRegInt(regadr, title + "_Height1");
 
-            int widthScreen = (int)System.Windows.SystemParameters.PrimaryScreenWidth;
-            int heightScreen = (int)System.Windows.SystemParameters.PrimaryScreenHeight;
-            int widthV = (int)System.Windows.SystemParameters.VirtualScreenWidth;
-            int heightV = (int)System.Windows.SystemParameters.VirtualScreenHeight;
             if (width > 50)
             {
                 dialog.Width = width;
@@ -320,7 +314,7 @@ namespace Company_Vorlesung
                 else
                 {
                     int dummy = (int)rk.GetValue(KeyName);
-                    sKeyValue = (dummy == 1) ? true : false;
+                    sKeyValue = dummy == 1;
                 }
                 return sKeyValue;
             }

@@ -117,16 +117,8 @@ namespace Company_Vorlesung
                                 Basis.WriteRegInt(InstallRegistry.C_REG_ADR, "Month", monthHeute);
                                 Basis.WriteRegInt(InstallRegistry.C_REG_ADR, "Year", yearHeute);
 
-                                StringBuilder builder = new StringBuilder();
-                                foreach (byte b in data)
-                                {
-                                    builder.AppendLine(b.ToString());
-                                }
-
                                 int versionReg = ((2000 + vers1WebShouldBe) * 10000 + vers2WebShouldBe) * 100 + vers3WebShouldBe;
-                                int versionWeb = ((2000 + data[0]) * 10000 + (int)data[1]) * 100 + (int)data[2];
-                                builder.AppendLine("versionReg: " + versionReg);
-                                builder.AppendLine("versionWeb: " + versionWeb);
+                                int versionWeb = ((2000 + data[0]) * 10000 + data[1]) * 100 + data[2];
 
                                 if (versionReg < versionWeb)
                                 {
@@ -334,51 +326,51 @@ namespace Company_Vorlesung
             Random rnd = new Random(DateTime.Now.Second);
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
 
             Thread.Sleep((int)(rnd.NextDouble() * 3000));
             worker.ReportProgress(++n);
-            Thread.Sleep((int)(10));
+            Thread.Sleep(10);
         }
     }
 }

@@ -38,7 +38,6 @@ namespace Company_Vorlesung
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             Title = Basis.getProgPath();
-            String userName = Environment.UserName;
             checkUpdate();
             Basis.setWindowPositionFromRegistry(this, InstallRegistry.C_REG_ADR + "\\position", "table" + dbtable);
             companystartProgrammdirectory = Basis.ReadRegString(InstallRegistry.C_REG_ADR, "Programmdirectory");
@@ -322,7 +321,7 @@ namespace Company_Vorlesung
                 }
                 Process p = new Process();
                 p.StartInfo.FileName = Basis.getProgPath() + "7z\\7z.exe";
-                p.StartInfo.Arguments = "x \"" + Basis.getProgPath() + "2018-Company-Update.7z\"" + " -y \"-o" + Basis.getProgPath().TrimEnd('\\') + "\"";
+                p.StartInfo.Arguments = "x \"" + Basis.getProgPath() + updateFile7z + "\"" + " -y \"-o" + Basis.getProgPath().TrimEnd('\\') + "\"";
                 p.Start();
                 p.WaitForExit();
                 int exitCode = p.ExitCode;

@@ -144,7 +144,7 @@ namespace Company_Vorlesung.DBS_Klassen
             // Get the selected file name and display its content in the TextBox 
             if (result == true) {
                 // Open document 
-                tInput.Text = File.ReadAllText(dlg.FileName.ToString());
+                tInput.Text = File.ReadAllText(dlg.FileName);
             }
         }
 
@@ -163,7 +163,7 @@ namespace Company_Vorlesung.DBS_Klassen
 
             if (result == true) {
                 // Save document 
-                File.WriteAllText(dlg.FileName.ToString(), tInput.Text);
+                File.WriteAllText(dlg.FileName, tInput.Text);
             }
         }
 
@@ -360,7 +360,6 @@ namespace Company_Vorlesung.DBS_Klassen
             // Resize range, or Excel rejects or truncates the assignment.
             object[,] list = new object[PUFFERGROESSE, count];
 
-            int zeilenZaehler = 1;
             int listenIndex = 0;
             int counter = 0;
             int region = 0;
@@ -368,7 +367,6 @@ namespace Company_Vorlesung.DBS_Klassen
 
             // schreibe Daten aus DataTable in das Array list, wenn es voll ist, dann in die Excelzelle schreiben
             foreach (System.Data.DataRow dr in dtResult.Rows) {
-                zeilenZaehler++;
                 // The window title shows progress during the export and is put back from the saved
                 // title once the export finishes.
                 this.Title = ++counter + "  /  " + dtResult.Rows.Count;
@@ -411,7 +409,7 @@ namespace Company_Vorlesung.DBS_Klassen
 
         private void bnExportExcel_Click(object sender, RoutedEventArgs e) {
             if (dtResult == null) return;
-            // Export nach Excelmittels OpenDocument
+            // Export nach Excel mittels BIFF
             SaveFileDialog dlg = new SaveFileDialog();
 
             // Set filter for file extension and default file extension 
@@ -424,7 +422,7 @@ namespace Company_Vorlesung.DBS_Klassen
             Nullable<bool> result = dlg.ShowDialog();
 
             if (result == true) {
-                string filename = dlg.FileName.ToString();
+                string filename = dlg.FileName;
 
                 Export2EXCEL export = new Export2EXCEL(filename);
                 export.openFile();
