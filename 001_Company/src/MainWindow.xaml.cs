@@ -61,7 +61,7 @@ namespace Company
                 // disabled button.
                 registryfilename = "";
                 tLastdatabasefile.IsEnabled = false;
-                bnOpenLastDatenbase.IsEnabled = false;
+                bnOpenLastDatabase.IsEnabled = false;
 
             }
 
@@ -139,7 +139,7 @@ namespace Company
             else
             {
                 tLastdatabasefile.IsEnabled = false;
-                bnOpenLastDatenbase.IsEnabled = false;
+                bnOpenLastDatabase.IsEnabled = false;
             }
         }
 
@@ -371,7 +371,7 @@ namespace Company
             setDeptFromDatabase();
         }
 
-        private void bnOpenLastKataster_Click(object sender, RoutedEventArgs e)
+        private void bnOpenLastDatabase_Click(object sender, RoutedEventArgs e)
         {
             if (!registryfilename.Equals(""))
             {

@@ -116,8 +116,8 @@ namespace Company.DBS_Klassen
                     return false;
                 }
             }
-            string sb = "User=SYSDBA;Password=<password>;Database=" + filename + ";DataSource=localhost;Dialect=3;Packet Size=8192;ServerType=1";
-            FirebirdSql.Data.FirebirdClient.FbConnection.CreateDatabase(sb);
+            string s = "User=SYSDBA;Password=<password>;Database=" + filename + ";DataSource=localhost;Dialect=3;Packet Size=8192;ServerType=1";
+            FirebirdSql.Data.FirebirdClient.FbConnection.CreateDatabase(s);
             return true;
         }
 
@@ -340,7 +340,7 @@ namespace Company.DBS_Klassen
         /// </summary>
         /// <param name="aindex"></param>
         /// <returns></returns>
-        public static bool deptIsFKInEmplSale(long aindex)
+        public static bool deptIsFKInEmployee(long aindex)
         {
             string sql = SQL_getAbteilungenFromMitarbeiter();
             Dbs dbs = Dbs.getInstance();
@@ -391,16 +391,16 @@ namespace Company.DBS_Klassen
         /// </summary>
         public static System.Collections.Generic.List<int> getEmployeesDeptIndex()
         {
-            System.Collections.Generic.List<int> limage = new System.Collections.Generic.List<int>();
+            System.Collections.Generic.List<int> deptIndexes = new System.Collections.Generic.List<int>();
             string sql = SQL_getEmployeesDeptIndex();
             Dbs dbs = Dbs.getInstance();
             DataTable dt = dbs.selectDBS(sql);
-            if (dt == null) return limage;
+            if (dt == null) return deptIndexes;
             foreach (System.Data.DataRow dr in dt.Rows)
             {
-                limage.Add((int)dr.ItemArray[0]);
+                deptIndexes.Add((int)dr.ItemArray[0]);
             }
-            return limage;
+            return deptIndexes;
         }
 
         public static void deleteModelDept(Company.Models.ModelDept dept)

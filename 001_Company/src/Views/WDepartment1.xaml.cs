@@ -60,12 +60,12 @@ namespace Company.Views {
 
             // The dialog is shown again after a duplicate warning; the same neuItem is passed back
             // so the user's entries stay in place. Cancel leaves without adding anything.
-            bool runnn = true;
-            while (runnn) {
-                runnn = false;
-                WInputDept measure = new WInputDept(this, true, neuItem);
-                measure.ShowDialog();
-                if (!measure.Retcode) return;
+            bool repeat = true;
+            while (repeat) {
+                repeat = false;
+                WInputDept dlg = new WInputDept(this, true, neuItem);
+                dlg.ShowDialog();
+                if (!dlg.Retcode) return;
                 cityOld = neuItem.City;
                 String countryOld = neuItem.Country;
                 for (int i = 0; i < dept_Items.Count; i++) {
@@ -73,14 +73,14 @@ namespace Company.Views {
                     // current culture; either field alone may repeat.
                     if (String.Equals(dept_Items[i].City, cityOld, StringComparison.CurrentCultureIgnoreCase) && String.Equals(dept_Items[i].Country, countryOld, StringComparison.CurrentCultureIgnoreCase)) {
                         System.Windows.MessageBox.Show("Die Niederlassung ist schon vorhanden.", "Neuer Eintrag", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        runnn = true;
+                        repeat = true;
                         break;
                     }
                 }
-                if (runnn) {
+                if (repeat) {
                     continue;
                 }
-                runnn = false;
+                repeat = false;
                 // Adding to dept_Items and then reapplying the filter rebuilds ItemsSource, so the
                 // new row appears only if it passes the current filter.
                 dept_Items.Add(neuItem);
@@ -89,17 +89,17 @@ namespace Company.Views {
         }
 
         public void setDelete(int nr) {
-            ModelDept measure = (ModelDept) datagrid.SelectedItem;
-            if (measure != null) {
-                // A department still referenced by employee or sales data is refused before the
+            ModelDept dept = (ModelDept) datagrid.SelectedItem;
+            if (dept != null) {
+                // A department still referenced by employees is refused before the
                 // user is asked; removal only marks it in dept_class and reaches the database on
                 // save.
-                bool ret = Dbs_QueriesExecute.deptIsFKInEmplSale(measure.Pindex);
+                bool ret = Dbs_QueriesExecute.deptIsFKInEmployee(dept.Pindex);
                 if (ret) {
                     Basis.Message("Diese Abteilung darf nicht gelöscht werden, da sie noch verwendet wird","Hinweis");
                 } else {
-                    if (Basis.readYesNo("Wollen Sie wirklich diese Abteilung löschen ?\r\nAbteilung: " + measure.City + " (" + measure.Country + ")", "Abteilung löschen")) {
-                        dept_class.Delete(measure);
+                    if (Basis.readYesNo("Wollen Sie wirklich diese Abteilung löschen ?\r\nAbteilung: " + dept.City + " (" + dept.Country + ")", "Abteilung löschen")) {
+                        dept_class.Delete(dept);
                         setFilter(1, filter);
                     }
                 }
@@ -108,8 +108,8 @@ namespace Company.Views {
 
         private void datagrid_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
             if (datagrid.SelectedIndex >= 0) {
-                ModelDept measure = (ModelDept) datagrid.SelectedItem;
-                LDepartment.Content = measure.City + ", " + measure.Country;
+                ModelDept dept = (ModelDept) datagrid.SelectedItem;
+                LDepartment.Content = dept.City + ", " + dept.Country;
             }
         }
 
@@ -119,40 +119,40 @@ namespace Company.Views {
             actind = datagrid.SelectedIndex;
 
             if (actind >= 0) {
-                bool runnn = true;
-                ModelDept measure = (ModelDept) datagrid.SelectedItem;
-                ModelDept measureNeu = new ModelDept();
+                bool repeat = true;
+                ModelDept dept = (ModelDept) datagrid.SelectedItem;
+                ModelDept deptNeu = new ModelDept();
 
-                while (runnn) {
+                while (repeat) {
                     // Each retry starts again from the stored row, so edits rejected as duplicates
                     // are discarded before the dialog is reopened.
-                    measureNeu.init(measure, false);
-                    WInputDept measureDlg = new WInputDept(this, false, measureNeu);
-                    measureDlg.ShowDialog();
-                    if (!measureDlg.Retcode) return;
-                    runnn = false;
+                    deptNeu.init(dept, false);
+                    WInputDept dlg = new WInputDept(this, false, deptNeu);
+                    dlg.ShowDialog();
+                    if (!dlg.Retcode) return;
+                    repeat = false;
                     for (int i = 0; i < dept_Items.Count; i++)
                     {
                         // The row being edited is skipped by Pindex so that saving it unchanged is
                         // not reported as a duplicate. Unlike insert, this comparison is
                         // case-sensitive.
-                        if (dept_Items[i].Pindex != measureNeu.Pindex)
-                            if (measureNeu.City == dept_Items[i].City && measureNeu.Country == dept_Items[i].Country)
+                        if (dept_Items[i].Pindex != deptNeu.Pindex)
+                            if (deptNeu.City == dept_Items[i].City && deptNeu.Country == dept_Items[i].Country)
                             {
                                 System.Windows.MessageBox.Show("Die Niederlassung ist schon vorhanden.", "Eintrag bearbeiten", MessageBoxButton.OK, MessageBoxImage.Hand);
-                                runnn = true;
+                                repeat = true;
                                 break;
                             }
                     }
-                    if (runnn)
+                    if (repeat)
                     {
                         continue;
                     }
                     else
                     {
                         // Changes are copied back into the stored object only after the duplicate
-                        // check passes; measureNeu is a working copy until then.
-                        measure.init(measureNeu, true);
+                        // check passes; deptNeu is a working copy until then.
+                        dept.init(deptNeu, true);
                         datagrid.Items.Refresh();
                         datagrid.Focus();
                         // The handler uses neither argument, so it is called directly to refresh
@@ -242,10 +242,10 @@ namespace Company.Views {
         private void bnChart_Click(object sender, RoutedEventArgs e) {
             if (datagrid.SelectedItems.Count > 0) {
                 List<ModelChart> charts = new List<ModelChart>();
-                foreach (ModelDept measure in datagrid.SelectedItems) {
+                foreach (ModelDept dept in datagrid.SelectedItems) {
                     ModelChart chart = new ModelChart();
-                    chart.pindex = measure.Pindex;
-                    chart.xValue = measure.City;
+                    chart.pindex = dept.Pindex;
+                    chart.xValue = dept.City;
                     charts.Add(chart);
                 }
                 Mouse.OverrideCursor = Cursors.Wait;
@@ -498,7 +498,7 @@ namespace Company.Views {
             Worksheet theWorksheet = (Worksheet) theWorkbook.ActiveSheet;
             int ptr = 0;
             int cd = 0;
-            int nnn = 0;
+            int offset = 0;
             int n = 10;
 
             theWorksheet.Range["A2:B" + (dept_Items.Count + 1)].Select();
@@ -512,14 +512,14 @@ namespace Company.Views {
                     ptr = ptr + 1;
                     dept.insertinItemArray(cd, items);
                     cd = cd + 1;
-                    // ptr and cd advance together and both reset to 0 when a block is flushed; nnn
+                    // ptr and cd advance together and both reset to 0 when a block is flushed; offset
                     // is the sheet offset of the next block, e.g. after 25 rows blocks start at
                     // offsets 0, 10, 20.
                     if (ptr == n) {
-                        theWorksheet.Range["A2"].Offset[nnn, 0].Resize[n, anz].Value = items;
+                        theWorksheet.Range["A2"].Offset[offset, 0].Resize[n, anz].Value = items;
                         ptr = 0;
                         cd = 0;
-                        nnn += n;
+                        offset += n;
                     }
                     // ptr + 1 cycles between 1 and n rather than growing, so the bar oscillates
                     // within the first few steps instead of tracking overall progress.
@@ -530,7 +530,7 @@ namespace Company.Views {
             // from the previous full block beyond cd are not copied. With 25 rows, cd = 5 here and
             // rows 22 to 26 are written.
             if (ptr > 0) {
-                theWorksheet.Range["A2"].Offset[nnn, 0].Resize[cd, anz].Value = items;
+                theWorksheet.Range["A2"].Offset[offset, 0].Resize[cd, anz].Value = items;
             }
             w.Stop(); var elapsed = w.Elapsed;
             Basis.Message(String.Format("{0:00}:{1:00}:{2:00}.{3:00}", elapsed.Hours, elapsed.Minutes, elapsed.Seconds, elapsed.Milliseconds / 10), "Länge der Zeit");
@@ -551,10 +551,10 @@ namespace Company.Views {
             Thread.Sleep(30);
             AccessDB.exportEmployee(fname);
             // 'Öffnen Access-Datei
-            Process measureProcess = new Process();
-            measureProcess.StartInfo.FileName = fname;
-            measureProcess.StartInfo.Arguments = "";
-            measureProcess.Start();
+            Process process = new Process();
+            process.StartInfo.FileName = fname;
+            process.StartInfo.Arguments = "";
+            process.Start();
         }
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
             // Closing proceeds by default; only Cancel in the save prompt keeps the window open,

@@ -123,7 +123,7 @@ namespace Company.Views {
             if (abtitem != null) {
                 // Deletion is refused while the department is still referenced; the check runs
                 // before the confirmation prompt.
-                bool checkFK = Dbs_QueriesExecute.deptIsFKInEmplSale(abtitem.Pindex);
+                bool checkFK = Dbs_QueriesExecute.deptIsFKInEmployee(abtitem.Pindex);
                 if (checkFK) {
                     Basis.Message("Diese Abteilung darf nicht gelöscht werden, da sie noch verwendet wird", "Hinweis");
                     return;

@@ -47,21 +47,21 @@ namespace Company.Views {
 
             // After a duplicate warning the dialog is shown again with the same object, so the
             // entries stay in place. Cancel leaves without adding anything.
-            bool runnn = true;
-            while (runnn) {
-                runnn = false;
-                WInputEmployee measure = new WInputEmployee(this, true, neuItem);
-                measure.ShowDialog();
-                if (!measure.Retcode) return;
+            bool repeat = true;
+            while (repeat) {
+                repeat = false;
+                WInputEmployee dlg = new WInputEmployee(this, true, neuItem);
+                dlg.ShowDialog();
+                if (!dlg.Retcode) return;
                 for (int i = 0; i < empl_Items.Count; i++) {
                     // Duplicates are judged by last and first name together, ignoring case.
                     if (String.Equals(empl_Items[i].Lastname, neuItem.Lastname, StringComparison.CurrentCultureIgnoreCase) && String.Equals(empl_Items[i].Firstname, neuItem.Firstname, StringComparison.CurrentCultureIgnoreCase)) {
                         MessageBox.Show("Der Mitarbeiter ist schon vorhanden.", "Neuer Eintrag", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        runnn = true;
+                        repeat = true;
                         break;
                     }
                 }
-                if (runnn) {
+                if (repeat) {
                     continue;
                 }
                 empl_Items.Add(neuItem);
@@ -70,10 +70,10 @@ namespace Company.Views {
         }
 
         public void setDelete(int nr) {
-            ModelEmployee measure = (ModelEmployee) datagrid.SelectedItem;
-            if (measure != null) {
-                if (Basis.readYesNo("Wollen Sie wirklich diesen Mitarbeiter löschen ?\r\nMitarbeiter: " + measure.Lastname + ", " + measure.Firstname, "Mitarbeiter löschen")) {
-                    empl_class.Delete(measure);
+            ModelEmployee empl = (ModelEmployee) datagrid.SelectedItem;
+            if (empl != null) {
+                if (Basis.readYesNo("Wollen Sie wirklich diesen Mitarbeiter löschen ?\r\nMitarbeiter: " + empl.Lastname + ", " + empl.Firstname, "Mitarbeiter löschen")) {
+                    empl_class.Delete(empl);
                     setFilter(1, filter);
                 }
             }
@@ -81,36 +81,36 @@ namespace Company.Views {
 
         private void datagrid_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
             if (datagrid.SelectedIndex >= 0) {
-                ModelEmployee measure = (ModelEmployee) datagrid.SelectedItem;
-                LEmployee.Content = measure.Lastname + ", " + measure.Firstname;
+                ModelEmployee empl = (ModelEmployee) datagrid.SelectedItem;
+                LEmployee.Content = empl.Lastname + ", " + empl.Firstname;
             }
         }
 
         private void datagrid_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e) {
             if (datagrid.SelectedIndex >= 0) {
-                bool runnn = true;
-                ModelEmployee measure = (ModelEmployee) datagrid.SelectedItem;
-                ModelEmployee measureNeu = new ModelEmployee();
+                bool repeat = true;
+                ModelEmployee empl = (ModelEmployee) datagrid.SelectedItem;
+                ModelEmployee emplNeu = new ModelEmployee();
 
-                while (runnn) {
+                while (repeat) {
                     // Each retry starts again from the stored row; edits rejected as duplicates
                     // are discarded.
-                    measureNeu.init(measure, false);
-                    WInputEmployee measureDlg = new WInputEmployee(this, false, measureNeu);
-                    measureDlg.ShowDialog();
-                    if (!measureDlg.Retcode) return;
-                    runnn = false;
+                    emplNeu.init(empl, false);
+                    WInputEmployee dlg = new WInputEmployee(this, false, emplNeu);
+                    dlg.ShowDialog();
+                    if (!dlg.Retcode) return;
+                    repeat = false;
                     for (int i = 0; i < empl_Items.Count; i++) {
                         // The edited row itself is skipped by Pindex.
-                        if (empl_Items[i].Pindex != measureNeu.Pindex)
-                            if (measureNeu.Lastname == empl_Items[i].Lastname && measureNeu.Firstname == empl_Items[i].Firstname) {
+                        if (empl_Items[i].Pindex != emplNeu.Pindex)
+                            if (emplNeu.Lastname == empl_Items[i].Lastname && emplNeu.Firstname == empl_Items[i].Firstname) {
                                 MessageBox.Show("Der Mitarbeiter ist schon vorhanden.", "Eintrag bearbeiten", MessageBoxButton.OK, MessageBoxImage.Hand);
-                                runnn = true;
+                                repeat = true;
                                 break;
                             }
                     }
-                    if (!runnn) {
-                        measure.init(measureNeu, true);
+                    if (!repeat) {
+                        empl.init(emplNeu, true);
                         datagrid.Items.Refresh();
                         datagrid.Focus();
                         datagrid_SelectionChanged(null, null);

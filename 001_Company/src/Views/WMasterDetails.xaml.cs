@@ -42,7 +42,7 @@ namespace Company.Views
             Owner = owner;
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-            // Niederlassungen vom DataBaseAdo holen
+            // Niederlassungen aus der Datenbank holen
             dept_class = Dbs_QueriesExecute.getItemsFromDept();
             // dept_Items and the grid share the same list, so adds and edits made through
             // dept_Items show up in the grid.
@@ -244,8 +244,8 @@ namespace Company.Views
             // der Datensatz wird nur gelöscht, wenn noch keine Mitarbeiter eingetragen sind
              if (dept != null)
             {
-                // A branch that is still referenced by employees or sales is never removed.
-                bool vorhanden = Dbs_QueriesExecute.deptIsFKInEmplSale(dept.Pindex);
+                // A branch that is still referenced by employees is never removed.
+                bool vorhanden = Dbs_QueriesExecute.deptIsFKInEmployee(dept.Pindex);
 
                 if (vorhanden)
                 {

@@ -53,10 +53,10 @@ namespace Company.Views
 
 			// The hashtable is used only as a set of department indexes that have employees. Every
 			// key maps to the same non-null model, so the lookup below can test for null. A
-			// duplicate index in ld would make Add throw.
-			List<int> ld  = Dbs_QueriesExecute.getEmployeesDeptIndex();
-			foreach( int l in ld)
-				htliste.Add(l, model);
+			// duplicate index in deptIndexes would make Add throw.
+			List<int> deptIndexes = Dbs_QueriesExecute.getEmployeesDeptIndex();
+			foreach( int deptIndex in deptIndexes)
+				htliste.Add(deptIndex, model);
 
 			// Generate treeview:
 			// ##################

@@ -176,10 +176,10 @@ namespace Company.ViewsDialog
                 Int32 idx2 = name.IndexOf('(');
                 if (idx == -1)
                 {
-                    // ohne flunsh
+                    // ohne Typ
                     Clipboard.SetText(" " + name.Trim());
                 } else if (idx >= 0) {
-                    // flunsh durch leerzeichen ersetzen
+                    // Typ in Klammern abschneiden
                     Clipboard.SetText(" " + name.Substring(0, idx2 -1).Trim());
                 }
                 else
