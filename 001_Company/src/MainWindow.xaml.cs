@@ -486,7 +486,7 @@ namespace Company
             NewDBFile.InputGestures.Add(new KeyGesture(Key.N, ModifierKeys.Control));
 
             OpenDBFile = new RoutedUICommand("Öffnen einer Datenbank", "openDatabase", typeof(MyCommands));
-            OpenDBFile.InputGestures.Add(new KeyGesture(Key.O, ModifierKeys.Control)); ;
+            OpenDBFile.InputGestures.Add(new KeyGesture(Key.O, ModifierKeys.Control));
 
             Close = new RoutedUICommand("Schließen", "close", typeof(MyCommands));
 

@@ -191,7 +191,7 @@ namespace Company.DBS_Klassen
             if (result == true)
             {
                 // read selection to statement text field 
-                tInput.Text = File.ReadAllText(openFileDialog.FileName.ToString());
+                tInput.Text = File.ReadAllText(openFileDialog.FileName);
             }
         }
 
@@ -213,7 +213,7 @@ namespace Company.DBS_Klassen
             if (result == true)
             {
                 // save statement text field to file
-                File.WriteAllText(saveFileDialog.FileName.ToString(), tInput.Text);
+                File.WriteAllText(saveFileDialog.FileName, tInput.Text);
             }
 
         }
@@ -450,7 +450,7 @@ namespace Company.DBS_Klassen
                 currItem++;
                 // The window title shows progress during the export and is restored from
                 // save_custom_title afterwards.
-                Title = "Exportiere Daten  " + currItem + "  von  " + dtResult.Rows.Count; ;
+                Title = "Exportiere Daten  " + currItem + "  von  " + dtResult.Rows.Count;
                 object[] fields = drow.ItemArray;
                 for (int col = 0; col < fields.Length; col++)
                 {
@@ -496,7 +496,7 @@ namespace Company.DBS_Klassen
             // Test result.
             if (result == true)
             {
-                string fileName = saveFileDialog.FileName.ToString();
+                string fileName = saveFileDialog.FileName;
 
                 // Writing starts at column 0 and row 1 and skips the column headers. What those
                 // indices mean depends on Export2EXCEL.

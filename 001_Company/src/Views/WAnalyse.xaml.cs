@@ -69,10 +69,7 @@ namespace Company.Views
 
         private void setFontsize()
         {
-            int headerFontsize = Companyregistry.HeaderFont;
-            int normalFontsize = Companyregistry.NormalFont;
-
-            FontSize = normalFontsize;
+            FontSize = Companyregistry.NormalFont;
         }
 
         /**
@@ -112,7 +109,7 @@ namespace Company.Views
 
             if (dlg.ShowDialog() == true)
             {
-                tSQLInput.Text = System.IO.File.ReadAllText(dlg.FileName.ToString());
+                tSQLInput.Text = System.IO.File.ReadAllText(dlg.FileName);
             }
         }
 
@@ -128,7 +125,7 @@ namespace Company.Views
 
             if (dlg.ShowDialog() == true)
             {
-                System.IO.File.WriteAllText(dlg.FileName.ToString(), tSQLInput.Text);
+                System.IO.File.WriteAllText(dlg.FileName, tSQLInput.Text);
             }
         }
 

@@ -355,7 +355,7 @@ namespace Company.Views {
             // shown on the window's thread: this runs on the BackgroundWorker thread
             bool? ret = Dispatcher.Invoke(() => saveFileDialog.ShowDialog());
             if (ret == true) {
-                string name = saveFileDialog.FileName.ToString();
+                string name = saveFileDialog.FileName;
                 Export2EXCEL export = new Export2EXCEL(name);
                 export.openFile();
                 export.Write(0, 0, "Nr");

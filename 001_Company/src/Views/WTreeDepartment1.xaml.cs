@@ -18,9 +18,7 @@ namespace Company.Views
         //-----
         private ObservableCollection_Dept dept_class;
         /// <summary>
-        /// Cast of dept_class.Items to List throws InvalidCastException if the collection's Items
-        /// is not a List; both fields then refer to the same list, so flags set on these items are
-        /// what getModify sees.
+        /// The same list as dept_class.Items, so flags set on these items are what getModify sees.
         /// </summary>
         private List<ModelDept> dept_Items;
 
@@ -35,14 +33,12 @@ namespace Company.Views
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             //-----
             dept_class = Dbs_QueriesExecute.getItemsFromDept();
-            // Direct cast: throws if Items is any other IList implementation, so the window fails
-            // at construction.
-            dept_Items = (List<ModelDept>)dept_class.Items;
+            dept_Items = dept_class.Items;
             //-----
             empl_class = Dbs_QueriesExecute.getItemsFromEmployees(false, -1);
             // All employees are loaded once here and scanned per department below; the tree never
             // queries the database again.
-            empl_Items = (List<ModelEmployee>)empl_class.Items;
+            empl_Items = empl_class.Items;
         }
         //----------
         private void Window_Loaded(object sender, RoutedEventArgs e)

@@ -30,10 +30,10 @@ namespace Company.Views
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             //-----
             dept_class = Dbs_QueriesExecute.getItemsFromDept();
-            dept_Items = (List<ModelDept>)dept_class.Items;
+            dept_Items = dept_class.Items;
             //-----
             empl_class = Dbs_QueriesExecute.getItemsFromEmployees(false, -1);
-            empl_Items = (List<ModelEmployee>)empl_class.Items;
+            empl_Items = empl_class.Items;
         }
         //----------
         private void Window_Loaded(object sender, RoutedEventArgs e)

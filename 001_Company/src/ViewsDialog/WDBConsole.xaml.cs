@@ -208,7 +208,7 @@ namespace Company.ViewsDialog
             dlg.RestoreDirectory = true;
             if (dlg.ShowDialog() == true)
             {
-                this.tInput.Text = System.IO.File.ReadAllText(dlg.FileName.ToString());
+                this.tInput.Text = System.IO.File.ReadAllText(dlg.FileName);
             }
         }
 
@@ -224,9 +224,7 @@ namespace Company.ViewsDialog
 
             if (dlg.ShowDialog() == true)
             {
-                String inhalt = this.tInput.Text;
-
-                System.IO.File.WriteAllText(dlg.FileName.ToString(), inhalt);
+                System.IO.File.WriteAllText(dlg.FileName, this.tInput.Text);
             }
         }
         
@@ -406,10 +404,8 @@ namespace Company.ViewsDialog
                 return;
             }
 
-            var dt = dtResult;
-
-            DataRowCollection dtrows = dt.Rows;
-            DataColumnCollection dtcols = dt.Columns;
+            DataRowCollection dtrows = dtResult.Rows;
+            DataColumnCollection dtcols = dtResult.Columns;
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             // Builds tab-separated text with a header line of column names, one line per row and
             // no trailing tab, so it can be pasted into a spreadsheet.
@@ -470,7 +466,7 @@ namespace Company.ViewsDialog
 
             if (dlg.ShowDialog() == true)
             {
-                String outFile = dlg.FileName.ToString();
+                String outFile = dlg.FileName;
 
                 Export2EXCEL fh = new Export2EXCEL(outFile);
                 fh.openFile();
